@@ -387,17 +387,23 @@ public class ButtonList : MonoBehaviour
             }
         }
 
-        // If the wrap lands back on an unusable button the scan ends at the list end, so with
-        // wrapping an unusable end button can still be returned.
+        // Wrapping past an end, the scan goes on skipping; a whole pass with no usable button
+        // stays put.
+        int scanned = 1;
         while (!buttons[result].gameObject.activeInHierarchy ||
             !buttons[result].interactable)
         {
+            if (scanned++ == buttons.Count)
+            {
+                return selectedIndex;
+            }
             result += dir;
             if (dir < 0 && result < 0)
             {
                 if (wrapSelection)
                 {
-                    return buttons.Count - 1;
+                    result = buttons.Count - 1;
+                    continue;
                 }
                 return selectedIndex;
             }
@@ -407,7 +413,8 @@ public class ButtonList : MonoBehaviour
                 {
                     if (wrapSelection)
                     {
-                        return 0;
+                        result = 0;
+                        continue;
                     }
                     return selectedIndex;
                 }
@@ -447,7 +454,7 @@ public class ButtonList : MonoBehaviour
             // Keeps the cursor on the same position where possible, e.g. index 5 in a new list of
             // 3 becomes 2.
             selectedIndex = Mathf.Clamp(selectedIndex, 0, buttons.Count - 1);
-            SelectButton(selectedIndex, false, true);
+            SelectButton(selectedIndex, true, true);
         }
     }
 
