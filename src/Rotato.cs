@@ -35,19 +35,19 @@ public class Rotato : MonoBehaviour
         // never accumulates on its own.
         if (player.GetButton((int)InputAction.Up1))
         {
-            sineWaves.y -= addSpeed * Time.deltaTime;
+            sineWaves.y -= addSpeed;
         }
         else if (player.GetButton((int)InputAction.Down1))
         {
-            sineWaves.y += addSpeed * Time.deltaTime;
+            sineWaves.y += addSpeed;
         }
         if (player.GetButton((int)InputAction.Right1))
         {
-            sineWaves.x += addSpeed * Time.deltaTime;
+            sineWaves.x += addSpeed;
         }
         else if (player.GetButton((int)InputAction.Left1))
         {
-            sineWaves.x -= addSpeed * Time.deltaTime;
+            sineWaves.x -= addSpeed;
         }
 
         // atAngle grows without bound; only the rotation built from it is used, so wrapping is not

@@ -162,8 +162,6 @@ public class JobTests
     {
         Press("confirm", "confirm");
         Rotato rotato = Find<Rotato>();
-        // So that one frame of steering turns it far more than the idle tumble does.
-        rotato.addSpeed = 10000;
         Quaternion before = rotato.transform.rotation;
 
         Program.Frame();
@@ -172,7 +170,8 @@ public class JobTests
         {
             before = rotato.transform.rotation;
             Program.Frame(direction);
-            Assert.InRange(Angle(before, rotato.transform.rotation), 25f, 31f);
+            // addSpeed * rotSpeed degrees a second, give or take the idle tumble of under 0.3 a frame.
+            Assert.InRange(Angle(before, rotato.transform.rotation), 1.3f, 2.1f);
             Program.Frame();
         }
 
