@@ -113,11 +113,11 @@ public class ButtonList : MonoBehaviour
     /// </summary>
     public void Focus(int selectIndex = -1, bool fireEvent = true)
     {
-        // Only logged: focus still moves to this list and focusedList is overwritten without the
-        // old list losing focus.
+        // Logged, and the old list loses focus so that only this one reacts to input.
         if (!isFocused && focusedList != null)
         {
             Debug.LogError($"ButtonList: Trying to focus on {name}, but {focusedList} is already selected", focusedList);
+            focusedList.LoseFocus();
         }
 
         if (buttons.Count == 0)
@@ -146,9 +146,13 @@ public class ButtonList : MonoBehaviour
             // stored index.
             selectedIndex--;
             selectedIndex = GetNextButtonIndex(1);
+            // No usable button: the stored index is put back and focus is given up again.
             if (selectedIndex < 0)
             {
                 Debug.LogError($"ButtonList has no valid options!", this);
+                selectedIndex = 0;
+                LoseFocus(fireEvent);
+                return;
             }
 
             // Blocks input handling on the next Update so the press that gave focus does not also
@@ -444,6 +448,9 @@ public class ButtonList : MonoBehaviour
     public void ReplaceFullList(List<Selectable> newList)
     {
         buttons = newList;
+        // Keeps the cursor on the same position where possible, e.g. index 5 in a new list of
+        // 3 becomes 2, also for an unfocused list's next Focus.
+        selectedIndex = Mathf.Clamp(selectedIndex, 0, buttons.Count - 1);
         if (isFocused)
         {
             if (buttons.Count == 0)
@@ -451,9 +458,6 @@ public class ButtonList : MonoBehaviour
                 LoseFocus();
                 return;
             }
-            // Keeps the cursor on the same position where possible, e.g. index 5 in a new list of
-            // 3 becomes 2.
-            selectedIndex = Mathf.Clamp(selectedIndex, 0, buttons.Count - 1);
             SelectButton(selectedIndex, true, true);
         }
     }

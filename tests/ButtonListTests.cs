@@ -59,8 +59,27 @@ public class ButtonListTests
         Assert.Equal(1, list.selectedIndex);
 
         list = Scene(l => l.buttons.ForEach(button => button.interactable = false), "A", "B");
-        string output = Output(() => Record.Exception(() => list.Focus()));
+        string output = Output(() => list.Focus());
         Assert.Contains("ButtonList has no valid options!", output);
+        Assert.False(list.isFocused);
+        Assert.Null(ButtonList.focusedList);
+    }
+
+    [Fact]
+    public void Focus_TakesItFromTheFocusedList()
+    {
+        ButtonList other = null;
+        ButtonList list = Scene(l =>
+        {
+            other = new GameObject("Other").AddComponent<ButtonList>();
+            other.buttons.Add(new GameObject("O").AddComponent<Button>());
+        }, "A", "B");
+        Press("down");
+
+        other.Focus();
+        Assert.False(list.isFocused);
+        list.LoseFocus();
+        Assert.Same(other, ButtonList.focusedList);
     }
 
     [Fact]
@@ -136,5 +155,12 @@ public class ButtonListTests
         list.ReplaceFullList(new List<Selectable>());
         Assert.False(list.isFocused);
         Assert.Null(ButtonList.focusedList);
+
+        // Unfocused without wrapping, the stored index is kept in the shorter list too.
+        list = Scene(l => l.wrapSelection = false, "A", "B", "C", "D", "E");
+        Press("down", "down", "down", "down", "down", "pause");
+        list.ReplaceFullList(list.buttons.GetRange(0, 3));
+        Press("down");
+        Assert.Equal("C", EventSystem.current.currentSelectedGameObject.name);
     }
 }
