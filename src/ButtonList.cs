@@ -186,7 +186,7 @@ public class ButtonList : MonoBehaviour
 
         if (EventSystem.current != null)
         {
-            EventSystem eventSystem = EventSystem.current.GetComponent<EventSystem>();
+            EventSystem eventSystem = EventSystem.current;
             // Only clears the EventSystem selection when it belongs to this list, so another
             // list's selection is left alone.
             if (eventSystem.currentSelectedGameObject != null &&
